@@ -61,9 +61,10 @@ namespace ValtaTor
         // updateCTL1_refreshRequest
         private void updateCTL1_refreshRequest(object sender, EventArgs e) {
             // A manual refresh replays the last change set the poller reported, then advances the
-            // poller's versions so those changes are not reported again.
+            // poller's versions so those changes are not reported again; before any change set
+            // there is nothing to replay.
             processChanges(_lastpoller, _lastpollargs);
-            _lastpoller.updateMaxVersions();
+            _lastpoller?.updateMaxVersions();
         }
 
         // komponente za ContextMenuStrip

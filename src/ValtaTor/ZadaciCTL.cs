@@ -1,14 +1,115 @@
 using MSWData;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Drawing;
+using System.Globalization;
+using System.Threading;
 using System.Windows.Forms;
+using Porudzbine = MSWData.Porudzbine;
+using Zadaci = MSWData.Zadaci;
 
 
 namespace ValtaTor
 {
     public partial class ZadaciCTL : UserControl
     {
+        private delegate bool confirmActionDelegate(object entity, string message, bool confirmOnly);
+        private delegate void rgvLockToggleDelg(bool lockit);
+        private delegate void refreshUpdateStatusDelg(string message);
+
+        private const string activateExecution = "Aktiviraj raspodelu";
+        private Zadaci.AktivniZadaci zadaci;
+        private Zadaci.ZadaciChangePoller zpoller;
+        private Zadaci.ZadaciChangePoller _lastpoller;
+        private Zadaci.ZadaciChangeArgs _lastpollargs;
+        // holdUpdates is reset while a user action changes zadaci, holdForUpdate while changes
+        // from the database are applied.
+        private readonly ManualResetEvent holdUpdates = new ManualResetEvent(true);
+        private readonly ManualResetEvent holdForUpdate = new ManualResetEvent(true);
+        private DataGridView currentGrid;
+        // Starting weight limits of M1 and M3 from App.config; null when absent.
+        private decimal? gtm1 = granicnaTezina("M1Tezina");
+        private decimal? gtm3 = granicnaTezina("M3Tezina");
+        private bool disposing;
+
+        /// <summary>
+        /// The poller takes its starting versions before the orders load, so nothing changed in
+        /// between is missed.
+        /// </summary>
+        public ZadaciCTL()
+        {
+            InitializeComponent();
+            zpoller = new Zadaci.ZadaciChangePoller(3000);
+            zadaci = new Zadaci.AktivniZadaci(gtm1 ?? 0m, gtm3 ?? 0m);
+            rgv_aktivnePor.DataSource = zadaci.Porudzbine;
+            initCTLS();
+            initContextMenus();
+            zpoller.gotChanges += zpoller_gotChanges;
+            zpoller.startPolling();
+        }
+
+        private static decimal? granicnaTezina(string key)
+        {
+            decimal value;
+            return decimal.TryParse(ConfigurationManager.AppSettings[key], NumberStyles.Number, CultureInfo.InvariantCulture, out value) ? value : (decimal?)null;
+        }
+
+        /// <summary>
+        /// Shows the stations of the selected order in the total grid.
+        /// </summary>
+        private void loadZadatak(Zadaci.PorudzbineZadaciAgregat pz)
+        {
+            zadaci.prikaziPorudzbinu(pz.pID);
+        }
+
+        /// <summary>
+        /// Adds to both context menus a submenu with a check item per working slot, then Primeni
+        /// and Odustani. Checking an item leaves the submenu open.
+        /// </summary>
+        private void initContextMenus()
+        {
+            foreach (ContextMenuStrip cms in new[] { cmstrip_total, cmstrip_dgv_slot })
+            {
+                cms.Items.RemoveByKey("TSMI_Slotovi");
+                ToolStripMenuItem podmeni = new ToolStripMenuItem("Raspodeli u slotove") { Name = "TSMI_Slotovi" };
+                foreach (string key in Zadaci.AktivniZadaci.RadniSlotovi)
+                {
+                    Zadaci.MSlot slot = zadaci.GetSlot(key);
+                    string granica = key.EndsWith("m") ? " (do " + slot.GranicnaTezina + ")" : key.EndsWith("v") ? " (preko " + slot.GranicnaTezina + ")" : "";
+                    podmeni.DropDownItems.Add(new ToolStripMenuItem(key + granica) { Tag = slot, CheckOnClick = true });
+                }
+                podmeni.DropDownItems.Add(new ToolStripSeparator());
+                podmeni.DropDownItems.Add("Primeni").MouseUp += TMS_Primeni_MouseUP;
+                podmeni.DropDownItems.Add("Odustani").MouseUp += TMS_Odustani_MouseUP;
+                podmeni.DropDown.Closing += (s, e) => e.Cancel = e.CloseReason == ToolStripDropDownCloseReason.ItemClicked;
+                cms.Items.Add(podmeni);
+            }
+        }
+
+        /// <summary>
+        /// Activates the planned distribution, with the same lock pattern as ukloniSve.
+        /// </summary>
+        private void dodeliZadatke()
+        {
+            try
+            {
+                holdForUpdate.WaitOne();
+                holdUpdates.Reset();
+                this.ParentForm.Cursor = Cursors.WaitCursor;
+                refreshGridRows(new List<int>(zadaci.dodeliZadatke()));
+            }
+            catch (Exception ex)
+            {
+                UIControls.Dialogs.InfoDijalog.Show("Pojavio se problem prilikom aktiviranja raspodele. \n\r" + ex.Message, "Problem u obradi zadataka.");
+            }
+            finally
+            {
+                holdUpdates.Set();
+                this.ParentForm.Cursor = Cursors.Default;
+            }
+        }
+
         /// <summary>
         /// Wires every slot panel to its slot object from zadaci.GetSlot: the three total labels
         /// bind to Artikala, Pikova and NetoMasa, and the grid binds to that slot's zadaciStanice
