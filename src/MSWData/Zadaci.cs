@@ -50,10 +50,15 @@ namespace MSWData.Zadaci
                 {
                     PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(p));
                 }
+                ArtikalaChanged?.Invoke(this, e);
+                PikovaChanged?.Invoke(this, e);
+                NetoMasaChanged?.Invoke(this, e);
             };
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
+        // Simple binding under Mono follows these events only, not PropertyChanged.
+        public event EventHandler ArtikalaChanged, PikovaChanged, NetoMasaChanged;
 
         public string Key { get; }
         public decimal GranicnaTezina { get; set; }
@@ -260,6 +265,8 @@ namespace MSWData.Zadaci
             {
                 nova.Parent = cilj;
                 stanice[nova.hpID] = nova;
+                BindingList<ZadaciStanice> total = slotovi["MTOT"].zadaciStanice;
+                if (total.Contains(nova)) total.ResetItem(total.IndexOf(nova));
             }
             else
             {

@@ -71,19 +71,28 @@ namespace ValtaTor
         {
             foreach (ContextMenuStrip cms in new[] { cmstrip_total, cmstrip_dgv_slot })
             {
-                cms.Items.RemoveByKey("TSMI_Slotovi");
-                ToolStripMenuItem podmeni = new ToolStripMenuItem("Raspodeli u slotove") { Name = "TSMI_Slotovi" };
+                ToolStripMenuItem podmeni = (ToolStripMenuItem)cms.Items["TSMI_Slotovi"];
+                if (podmeni == null)
+                {
+                    podmeni = new ToolStripMenuItem("Raspodeli u slotove") { Name = "TSMI_Slotovi" };
+                    // A click on a check item closes neither menu; Primeni and Odustani close them.
+                    ToolStripDropDownClosingEventHandler zadrzi = (s, e) => e.Cancel = e.CloseReason == ToolStripDropDownCloseReason.ItemClicked
+                        && (podmeni.DropDown.GetItemAt(podmeni.DropDown.PointToClient(Cursor.Position)) as ToolStripMenuItem)?.CheckOnClick == true;
+                    podmeni.DropDown.Closing += zadrzi;
+                    cms.Closing += zadrzi;
+                    cms.Items.Add(podmeni);
+                }
+                podmeni.DropDownItems.Clear();
                 foreach (string key in Zadaci.AktivniZadaci.RadniSlotovi)
                 {
                     Zadaci.MSlot slot = zadaci.GetSlot(key);
                     string granica = key.EndsWith("m") ? " (do " + slot.GranicnaTezina + ")" : key.EndsWith("v") ? " (preko " + slot.GranicnaTezina + ")" : "";
-                    podmeni.DropDownItems.Add(new ToolStripMenuItem(key + granica) { Tag = slot, CheckOnClick = true });
+                    // Mono hides the submenu after the click even when its closing is cancelled, so it is shown again.
+                    podmeni.DropDownItems.Add(new ToolStripMenuItem(key + granica, null, (s, e) => BeginInvoke(new Action(podmeni.ShowDropDown))) { Tag = slot, CheckOnClick = true });
                 }
                 podmeni.DropDownItems.Add(new ToolStripSeparator());
                 podmeni.DropDownItems.Add("Primeni").MouseUp += TMS_Primeni_MouseUP;
                 podmeni.DropDownItems.Add("Odustani").MouseUp += TMS_Odustani_MouseUP;
-                podmeni.DropDown.Closing += (s, e) => e.Cancel = e.CloseReason == ToolStripDropDownCloseReason.ItemClicked;
-                cms.Items.Add(podmeni);
             }
         }
 
@@ -175,10 +184,7 @@ namespace ValtaTor
 
             lbl_M3mArtikala.DataBindings.Add("Text", zadaci.GetSlot("M3m"), "Artikala", false, DataSourceUpdateMode.OnPropertyChanged);
             lbl_M3mPikova.DataBindings.Add("Text", zadaci.GetSlot("M3m"), "Pikova", false, DataSourceUpdateMode.OnPropertyChanged);
-            // This binding uses the member name "netoMasa" while the other slots use "NetoMasa";
-            // binding resolves the name against the slot's properties, so the two spellings are
-            // not interchangeable if one of them is renamed.
-            lbl_M3mMasa.DataBindings.Add("Value", zadaci.GetSlot("M3m"), "netoMasa", false, DataSourceUpdateMode.OnPropertyChanged);
+            lbl_M3mMasa.DataBindings.Add("Value", zadaci.GetSlot("M3m"), "NetoMasa", false, DataSourceUpdateMode.OnPropertyChanged);
 
             lbl_M3mMasa.Format = "{0:0.##}";
 
