@@ -57,6 +57,7 @@ namespace Microsoft.Reporting.WinForms
                 }
             }
             view.Text = sb.ToString();
+            view.Select(0, 0);
         }
     }
 
