@@ -50,7 +50,6 @@ namespace MSWData.Zadaci
         private readonly long[] noveVerzije = new long[4];
         private readonly int[] noviBrojevi = new int[4];
         private readonly int interval;
-        private Thread thread;
 
         public ZadaciChangePoller(int interval)
         {
@@ -63,14 +62,15 @@ namespace MSWData.Zadaci
 
         public void startPolling()
         {
-            thread = new Thread(() => { while (!stop.WaitOne(interval)) poll(); }) { IsBackground = true, Name = "ZadaciChangePoller" };
-            thread.Start();
+            new Thread(polling) { IsBackground = true, Name = "ZadaciChangePoller" }.Start();
         }
 
+        /// <summary>
+        /// Does not wait for the thread: it may be waiting on the UI thread that stops it.
+        /// </summary>
         public void stopPolling()
         {
             stop.Set();
-            if (thread != null && thread != Thread.CurrentThread) thread.Join();
         }
 
         /// <summary>
@@ -113,7 +113,23 @@ namespace MSWData.Zadaci
         {
             stopPolling();
             adapter.Dispose();
-            stop.Dispose();
+        }
+
+        /// <summary>
+        /// A failed poll (the database away, the poller disposed) is tried again at the next interval.
+        /// </summary>
+        private void polling()
+        {
+            while (!stop.WaitOne(interval))
+            {
+                try
+                {
+                    poll();
+                }
+                catch (Exception)
+                {
+                }
+            }
         }
     }
 }
