@@ -121,6 +121,7 @@ namespace ValtaTor.Tests
 
             Assert.Empty(stanice("M1v"));
             Assert.Equal(new[] { "B" }, stanice("M2s"));
+            Assert.Equal("10", polje<UIControls.ValueLabel>("lbl_M3mMasa").Text);
             Assert.Contains(polje<ContextMenuStrip>("cmstrip_dgv_slot").Items.Find("TSMI_Slotovi", false).Cast<ToolStripMenuItem>().Single().DropDownItems.Cast<ToolStripItem>(), i => i.Text == "M1m (do 40)");
         }
 
