@@ -17,7 +17,8 @@ namespace ValtaTor.Tests
         public MSWDataTests()
         {
             Baza.Pripremi();
-            zadaci = new AktivniZadaci(25m, 40m);
+            // A weighs exactly the M1 limit.
+            zadaci = new AktivniZadaci(10m, 40m);
         }
 
         public void Dispose()
@@ -45,7 +46,7 @@ namespace ValtaTor.Tests
         [Fact]
         public void SyncAsksWhetherAChangedPlannedStationStaysAndTellsOfOneActivatedElsewhere()
         {
-            zadaci.procesuirajRaspodelu(new List<ZadaciStanice> { stanica("A"), stanica("D") });
+            zadaci.procesuirajRaspodelu(new List<ZadaciStanice> { stanica("A"), stanica("B"), stanica("D") });
             List<string> pitanja = new List<string>();
             Baza.Sql("UPDATE porudzbine_zadaci SET neto_masa = @p0 WHERE hpid = @p1", 12m, 1);
             Baza.Sql("UPDATE porudzbine_zadaci SET status = @p0 WHERE hpid = @p1", (short)StatusZadatka.Realizuje, 4);
@@ -56,7 +57,7 @@ namespace ValtaTor.Tests
             Assert.Equal(2, pitanja.Count);
             Assert.StartsWith("False Zadaci stanice A porudžbine P1", pitanja[0]);
             Assert.StartsWith("True Stanica D porudžbine P2", pitanja[1]);
-            Assert.Empty(zadaci.GetSlot("M1m").zadaciStanice.Concat(zadaci.GetSlot("M1v").zadaciStanice));
+            Assert.Equal(new[] { "B" }, AktivniZadaci.RadniSlotovi.SelectMany(k => zadaci.GetSlot(k).zadaciStanice).Select(z => z.Stanica));
             Assert.Equal(12m, stanica("A").NetoMasa);
             Assert.DoesNotContain(zadaci.GetSlot("MPRE").zadaciStanice, z => z.Stanica == "D");
         }
