@@ -99,7 +99,7 @@ namespace MSWData.Zadaci
             }
             for (int t = 0; t < 4; t++)
             {
-                adapter.Promene(t, long.MaxValue, out long max, out brojevi[t]);
+                adapter.Promene(t, long.MaxValue, out _, out brojevi[t]);
             }
             osvezi(null, null);
         }
@@ -133,15 +133,33 @@ namespace MSWData.Zadaci
         /// </summary>
         public void procesuirajRaspodelu(List<ZadaciStanice> stanice)
         {
-            raspodeli(RadniSlotovi.Take(10).Select(GetSlot), stanice);
+            procesuirajRaspodelu(RadniSlotovi.Take(10).Select(GetSlot).ToList(), stanice);
         }
 
         /// <summary>
-        /// Plans each station into the fitting slot with the least NetoMasa among the given slots.
+        /// Plans each station into the fitting slot with the least NetoMasa among the given slots;
+        /// the stations that none takes or that no longer wait are named in the exception.
         /// </summary>
         public void procesuirajRaspodelu(List<MSlot> slots, List<ZadaciStanice> stanice)
         {
-            raspodeli(slots, stanice);
+            List<string> odbijene = new List<string>();
+            foreach (ZadaciStanice zs in stanice)
+            {
+                MSlot cilj = zs.Status != (byte)StatusZadatka.Porucen ? null
+                    : slots.Where(s => s.prima(zs)).OrderBy(s => s.NetoMasa - (s == zs.Parent ? zs.NetoMasa : 0m)).FirstOrDefault();
+                if (cilj == null)
+                {
+                    odbijene.Add(zs.Broj + " " + zs.Stanica);
+                }
+                else
+                {
+                    premesti(zs, zs, cilj);
+                }
+            }
+            if (odbijene.Count > 0)
+            {
+                throw new InvalidOperationException("Stanice nisu raspoređene: " + string.Join(", ", odbijene));
+            }
         }
 
         public void ukloniZadatke(MSlot slot, ZadaciStanice zs)
@@ -221,28 +239,6 @@ namespace MSWData.Zadaci
         private List<ZadaciStanice> plan()
         {
             return RadniSlotovi.SelectMany(k => slotovi[k].zadaciStanice).ToList();
-        }
-
-        private void raspodeli(IEnumerable<MSlot> slots, List<ZadaciStanice> lista)
-        {
-            List<string> odbijene = new List<string>();
-            foreach (ZadaciStanice zs in lista)
-            {
-                MSlot cilj = zs.Status != (byte)StatusZadatka.Porucen ? null
-                    : slots.Where(s => s.prima(zs)).OrderBy(s => s.NetoMasa - (s == zs.Parent ? zs.NetoMasa : 0m)).FirstOrDefault();
-                if (cilj == null)
-                {
-                    odbijene.Add(zs.Broj + " " + zs.Stanica);
-                }
-                else
-                {
-                    premesti(zs, zs, cilj);
-                }
-            }
-            if (odbijene.Count > 0)
-            {
-                throw new InvalidOperationException("Stanice nisu raspoređene: " + string.Join(", ", odbijene));
-            }
         }
 
         /// <summary>
