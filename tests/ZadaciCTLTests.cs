@@ -175,6 +175,49 @@ namespace ValtaTor.Tests
             Assert.DoesNotContain("D", stanice("MPRE"));
         }
 
+        // The poller's thread resets holdForUpdate, then its sync waits for a table lock taken here
+        // until Raspodeli waits too, and asks on the UI thread. The last timer ends a hang.
+        [Fact]
+        public void RaspodeliWaitsForABackgroundSyncThatAsksTheUser()
+        {
+            raspodeli(0);
+            ZadaciChangePoller poller = polje<ZadaciChangePoller>("zpoller");
+            poller.stopPolling();
+            UIControls.UpdateCTL update = polje<UIControls.UpdateCTL>("updateCTL1");
+            update.AutomaticUpdate = true;
+            System.Threading.ManualResetEvent holdForUpdate = polje<System.Threading.ManualResetEvent>("holdForUpdate");
+            Baza.Sql("UPDATE porudzbine_zadaci SET neto_masa = @p0 WHERE hpid = @p1", 12m, 1);
+            string[] pitanja = new string[0];
+            using (Npgsql.NpgsqlConnection brava = new Npgsql.NpgsqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["ValtaTor"].ConnectionString))
+            using (Timer timer = new Timer { Interval = 200 })
+            using (new System.Threading.Timer(s => brava.Close(), null, 1000, System.Threading.Timeout.Infinite))
+            using (new System.Threading.Timer(s => holdForUpdate.Set(), null, 10000, System.Threading.Timeout.Infinite))
+            {
+                brava.Open();
+                update.Controls[2].TextChanged += (s, e) =>
+                {
+                    if (update.Status == "Osvežava se...") new Npgsql.NpgsqlCommand("BEGIN; LOCK TABLE porudzbine_zadaci", brava).ExecuteNonQuery();
+                };
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form dijalog in Application.OpenForms.Cast<Form>().Where(f => f != form).ToList())
+                    {
+                        pitanja = pitanja.Concat(new[] { dijalog.Text }).ToArray();
+                        dijalog.DialogResult = DialogResult.Yes;
+                    }
+                };
+                timer.Start();
+                System.Threading.Thread sync = new System.Threading.Thread(poller.poll) { IsBackground = true };
+                sync.Start();
+                while (holdForUpdate.WaitOne(0)) Application.DoEvents();
+                raspodeli(1);
+
+                Assert.Equal(new[] { "Potrebno odobrenje." }, pitanja);
+                Assert.Empty(stanice("MPRE"));
+                while (sync.IsAlive) Application.DoEvents();
+            }
+        }
+
         [Fact]
         public void PregledRucnihShowsOnlyManualTasksAndPregledSvihAll()
         {

@@ -103,7 +103,7 @@ namespace ValtaTor
         {
             try
             {
-                holdForUpdate.WaitOne();
+                waitForUpdate();
                 holdUpdates.Reset();
                 this.ParentForm.Cursor = Cursors.WaitCursor;
                 refreshGridRows(new List<int>(zadaci.dodeliZadatke()));
@@ -407,8 +407,8 @@ namespace ValtaTor
             if (sender != null)
             {
                 // holdForUpdate is reset while processChanges syncs data and set again when it
-                // finishes, so this call blocks until the refresh is done.
-                holdForUpdate.WaitOne();
+                // finishes, so this call waits until the refresh is done.
+                waitForUpdate();
                 ContextMenuStrip cms = (ContextMenuStrip)((ToolStripMenuItem)sender).GetCurrentParent();
                 if (cms != null)
                 {
@@ -419,7 +419,7 @@ namespace ValtaTor
 
         private void TSMI_UkloniSve_MouseUp(object sender, MouseEventArgs e)
         {
-            holdForUpdate.WaitOne();
+            waitForUpdate();
             ukloniSve();
         }
 
@@ -429,7 +429,7 @@ namespace ValtaTor
         /// </summary>
         private void TSMI_Raspodeli_MouseUp(object sender, MouseEventArgs e)
         {
-            holdForUpdate.WaitOne();
+            waitForUpdate();
             if (currentGrid != null)
             {
                 List<Porudzbine.ZadaciStanice> stanice = new List<Porudzbine.ZadaciStanice>();
@@ -450,7 +450,7 @@ namespace ValtaTor
         /// </summary>
         private void TMS_Primeni_MouseUP(object sender, MouseEventArgs e)
         {
-            holdForUpdate.WaitOne();
+            waitForUpdate();
             ToolStripDropDown mnu = (ToolStripDropDown)((ToolStripMenuItem)sender).GetCurrentParent();
             ContextMenuStrip cms = (ContextMenuStrip)mnu.OwnerItem.GetCurrentParent();
             currentGrid = (DataGridView)cms.Tag;
@@ -501,7 +501,7 @@ namespace ValtaTor
         {
             try
             {
-                holdForUpdate.WaitOne();
+                waitForUpdate();
                 holdUpdates.Reset();
                 // Null lists are skipped quietly; empty lists go to zadaci as they are.
                 if (slots != null && stanice != null)
@@ -530,7 +530,7 @@ namespace ValtaTor
         {
             try
             {
-                holdForUpdate.WaitOne();
+                waitForUpdate();
                 holdUpdates.Reset();
                 this.ParentForm.Cursor = Cursors.WaitCursor;
                 zadaci.ukloniSveZadatke();
@@ -555,7 +555,7 @@ namespace ValtaTor
         {
             try
             {
-                holdForUpdate.WaitOne();
+                waitForUpdate();
                 holdUpdates.Reset();
                 this.ParentForm.Cursor = Cursors.WaitCursor;
                 zadaci.procesuirajRaspodelu(stanice);
@@ -580,7 +580,7 @@ namespace ValtaTor
         {
             try
             {
-                holdForUpdate.WaitOne();
+                waitForUpdate();
                 holdUpdates.Reset();
                 this.ParentForm.Cursor = Cursors.WaitCursor;
                 foreach (Porudzbine.ZadaciStanice Zs in zadaciStanice)
@@ -736,6 +736,18 @@ namespace ValtaTor
                 }
             }
 
+        }
+
+        /// <summary>
+        /// Waits until no refresh runs. The UI thread keeps handling its messages meanwhile, since
+        /// the refresh applies its changes and asks the user on that thread.
+        /// </summary>
+        private void waitForUpdate()
+        {
+            while (!holdForUpdate.WaitOne(50))
+            {
+                Application.DoEvents();
+            }
         }
 
         /// <summary>
