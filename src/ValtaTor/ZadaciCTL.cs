@@ -32,6 +32,8 @@ namespace ValtaTor
         private decimal? gtm1 = granicnaTezina("M1Tezina");
         private decimal? gtm3 = granicnaTezina("M3Tezina");
         private bool disposing;
+        // The order rows' fonts, one per style, made on first use.
+        private Font boldFont, regularFont, strikeoutFont;
 
         /// <summary>
         /// The poller takes its starting versions before the orders load, so nothing changed in
@@ -368,26 +370,25 @@ namespace ValtaTor
                     switch (p.minStatus.HasValue ? p.minStatus.Value : (byte)0)
                     {
                         case (byte)Zadaci.StatusZadatka.Porucen:
-                            // Each case builds a new Font from the row's current font, and that
-                            // font may already have been changed by an earlier pass of this
-                            // handler.
-                            e.RowElement.Font = new Font(e.RowElement.Font, FontStyle.Bold);
+                            // Each style's font is made once, from the row's current font, and
+                            // used again on every later pass of this handler.
+                            e.RowElement.Font = boldFont ?? (boldFont = new Font(e.RowElement.Font, FontStyle.Bold));
                             e.RowElement.ForeColor = Color.DarkGreen;
                             break;
                         case (byte)Zadaci.StatusZadatka.Realizuje:
-                            e.RowElement.Font = new Font(e.RowElement.Font, FontStyle.Regular);
+                            e.RowElement.Font = regularFont ?? (regularFont = new Font(e.RowElement.Font, FontStyle.Regular));
                             e.RowElement.ForeColor = Color.DarkRed;
                             break;
                         case (byte)Zadaci.StatusZadatka.Raspodeljen:
-                            e.RowElement.Font = new Font(e.RowElement.Font, FontStyle.Regular);
+                            e.RowElement.Font = regularFont ?? (regularFont = new Font(e.RowElement.Font, FontStyle.Regular));
                             e.RowElement.ForeColor = Color.DarkRed;
                             break;
                         case (byte)Zadaci.StatusZadatka.Završen:
-                            e.RowElement.Font = new Font(e.RowElement.Font, FontStyle.Strikeout);
+                            e.RowElement.Font = strikeoutFont ?? (strikeoutFont = new Font(e.RowElement.Font, FontStyle.Strikeout));
                             e.RowElement.ForeColor = Color.Gray;
                             break;
                         default:
-                            e.RowElement.Font = new Font(e.RowElement.Font, FontStyle.Bold);
+                            e.RowElement.Font = boldFont ?? (boldFont = new Font(e.RowElement.Font, FontStyle.Bold));
                             e.RowElement.ForeColor = Color.Black;
                             break;
                     }
