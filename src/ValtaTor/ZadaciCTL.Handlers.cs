@@ -15,7 +15,7 @@ namespace ValtaTor
     {
         delegate void refreshGridRowsDelg(List<int> refpIDs);
         /// <summary>
-        /// Ažurira vrste u rendergBoundradaca koje su promenile porudžbine.
+        /// Ažurira vrste u rgv_aktivnePor koje su promenile porudžbine.
         /// </summary>
         /// <param name="refpIDs"></param>
         private void refreshGridRows(List<int> refpIDs) {
