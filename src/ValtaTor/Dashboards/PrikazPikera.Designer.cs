@@ -48,11 +48,11 @@ namespace ValtaTor.Dashboards
             this.listaPikera.AllowArbitraryItemWidth = true;
             this.listaPikera.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Right | AnchorStyles.Left;
             this.listaPikera.FullRowSelect = false;
-            this.listaPikera.ItemSize = new Size(0x391, 20);
+            this.listaPikera.ItemSize = new Size(913, 20);
             this.listaPikera.ItemSpacing = 10;
-            this.listaPikera.Location = new Point(3, 0x27);
+            this.listaPikera.Location = new Point(3, 39);
             this.listaPikera.Name = "listaPikera";
-            this.listaPikera.Size = new Size(0x391, 0x25c);
+            this.listaPikera.Size = new Size(913, 604);
             this.listaPikera.TabIndex = 0;
             this.listaPikera.Text = "pikeriListaCTL1";
             this.listaPikera.ViewType = ListViewType.IconsView;
@@ -61,7 +61,7 @@ namespace ValtaTor.Dashboards
             this.BackColor = Color.DimGray;
             base.Controls.Add(this.listaPikera);
             base.Name = "PrikazPikera";
-            base.Size = new Size(0x397, 0x286);
+            base.Size = new Size(919, 646);
             ((ISupportInitialize)this.listaPikera).EndInit();
             base.ResumeLayout(false);
         }

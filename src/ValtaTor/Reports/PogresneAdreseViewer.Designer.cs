@@ -50,11 +50,11 @@ namespace ValtaTor.Reports
             this.rv_pogreseAdrese.LocalReport.ReportEmbeddedResource = "ValtaTor.Reports.UlaganjaReport.rdlc";
             this.rv_pogreseAdrese.Location = new Point(12, 12);
             this.rv_pogreseAdrese.Name = "rv_ulaganja";
-            this.rv_pogreseAdrese.Size = new Size(0x2cd, 0x1fa);
+            this.rv_pogreseAdrese.Size = new Size(717, 506);
             this.rv_pogreseAdrese.TabIndex = 0;
             base.AutoScaleDimensions = new SizeF(6f, 13f);
             base.AutoScaleMode = AutoScaleMode.Font;
-            base.ClientSize = new Size(0x2e5, 0x212);
+            base.ClientSize = new Size(741, 530);
             base.Controls.Add(this.rv_pogreseAdrese);
             base.Name = "PogresneAdreseViewer";
             this.Text = "PogresneAdreseViewer";
