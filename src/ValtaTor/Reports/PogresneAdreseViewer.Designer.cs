@@ -18,10 +18,6 @@ namespace ValtaTor.Reports
 
         private void PogresneAdreseViewer_Load(object sender, EventArgs e)
         {
-            if (SELVAROData.AAA.Authorization.credentials != null)
-            {
-                string username = SELVAROData.AAA.Authorization.credentials.username;
-            }
             this.rv_pogreseAdrese.ServerReport.ReportServerUrl = new Uri(SELVAROData.Preferences.SSRS_URL);
             this.rv_pogreseAdrese.ServerReport.ReportServerCredentials.NetworkCredentials = new SELVAROReports.AAA.CustomReportCredentials(SELVAROData.Preferences.SSRSUser, SELVAROData.Preferences.SSRSPassword).NetworkCredentials;
             this.rv_pogreseAdrese.ServerReport.ReportPath = "/SELVARO/SELVAROReports/PogresnoUlozeniArtikli";

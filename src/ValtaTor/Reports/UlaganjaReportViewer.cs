@@ -39,10 +39,6 @@ namespace ValtaTor.Reports
 
         private void UlaganjaReportViewer_Load(object sender, EventArgs e)
         {
-            if (SELVAROData.AAA.Authorization.credentials != null)
-            {
-                string username = SELVAROData.AAA.Authorization.credentials.username;
-            }
             this.rv_ulaganja.ServerReport.ReportServerUrl = new Uri(SELVAROData.Preferences.SSRS_URL);
             switch (this.mode)
             {
